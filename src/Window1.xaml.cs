@@ -39,7 +39,7 @@ namespace LaptopLoJack
                 {
                     llr = llp.GetReport();
                 }
-                catch (System.Runtime.InteropServices.COMException exceptionFromGetReport)
+                catch (System.Runtime.InteropServices.COMException)
                 {
                     if (!bRetryIfAccessDenied)
                     {
@@ -47,14 +47,14 @@ namespace LaptopLoJack
                         // just means that the permission has not yet been granted by the user (if we've already
                         // prompted for permission)
                         Thread.CurrentThread.Join(2000);
-                        // Only one retry is allowed: a second COException after the two-second
-                        // wait is rethrown from this thread.
+                        // Only one retry is allowed: a second COMException after the two-second
+                        // wait ends this thread without a callback.
                         bRetryIfAccessDenied = true;
                         continue;
                     }
 
-                    // rethrow
-                    throw exceptionFromGetReport;
+                    // give up: an exception left unhandled on this worker thread would end the whole application
+                    return;
                 }
                 // Reached only after GetReport returns, so llr is set when the values are read
                 // below.

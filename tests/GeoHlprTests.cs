@@ -22,5 +22,22 @@ namespace LaptopLoJack.Tests
             Assert.Equal(47.6205, received.latitude);
             Assert.Equal(-122.3493, received.longitude);
         }
+
+        [Fact]
+        public void ASecondRefusedReadEndsTheWorkerWithoutCallbackOrCrash()
+        {
+            Environment.SetEnvironmentVariable("DEFAULT_LOCATION", null);
+            object unhandled = null;
+            UnhandledExceptionEventHandler onUnhandled = (s, e) => unhandled = e.ExceptionObject;
+            AppDomain.CurrentDomain.UnhandledException += onUnhandled;
+            var done = new ManualResetEvent(false);
+
+            GeoHlpr.GetCurrentGeoLocation(loc => done.Set());
+
+            // The worker gives up after its one two-second retry.
+            Assert.False(done.WaitOne(3000), "the callback was called without a location");
+            AppDomain.CurrentDomain.UnhandledException -= onUnhandled;
+            Assert.Null(unhandled);
+        }
     }
 }
