@@ -25,7 +25,7 @@ namespace LaptopLoJack
 
         static void _GetLatLong(Object obj)
         {
-            bool bRetryIfAccessDenied = false;
+            bool bRetriedAfterAccessDenied = false;
 
             var cb = (GeoLocationCallbackDelegate)obj;
             var location = new LljLocation();
@@ -41,7 +41,7 @@ namespace LaptopLoJack
                 }
                 catch (System.Runtime.InteropServices.COMException)
                 {
-                    if (!bRetryIfAccessDenied)
+                    if (!bRetriedAfterAccessDenied)
                     {
                         // Slow down and retry once if we get an access denied exception, since this probably
                         // just means that the permission has not yet been granted by the user (if we've already
@@ -49,7 +49,7 @@ namespace LaptopLoJack
                         Thread.CurrentThread.Join(2000);
                         // Only one retry is allowed: a second COMException after the two-second
                         // wait ends this thread without a callback.
-                        bRetryIfAccessDenied = true;
+                        bRetriedAfterAccessDenied = true;
                         continue;
                     }
 
